@@ -21,7 +21,7 @@ namespace Library
 
 		static public Packet GetInfo(string a_dir, string a_name)
 		{
-			Packet			path, info;
+			Packet			info;
 			string			err, file, full;
 			Assembly		ass;
 			Type			type;
@@ -31,7 +31,7 @@ namespace Library
 			Packet			tempPacket;
 			AssemblyResolve	resolve;
 
-			path = new Packet();
+			info = new Packet();
 			err = string.Empty;
 			file = a_dir + a_name + ".DLL";
 			full = a_name + "." + a_name;
@@ -61,10 +61,10 @@ namespace Library
                             tempComment = (string)comment.GetValue(temp);
                             tempPacket = (Packet)tempInfo.GetValue(temp);
 
-                            path["VNum"] = tempVnum;
-                            path["Comment"] = tempComment;
+                            info["VNum"] = tempVnum;
+                            info["Comment"] = tempComment;
 
-                            path.Import(tempPacket);
+                            info.Import(tempPacket);
                         }
                         catch (Exception e)
                         {
@@ -86,7 +86,7 @@ namespace Library
 
 			if (err.Length != 0) throw new Exception("ProdCalcLoad.GetInfo - " + err);
 
-			return path;
+			return info;
 		}
 
 		static public ProdCalc GetObject(string a_dir, string a_name)
