@@ -13,10 +13,7 @@ namespace Library
 	{
 		static public string GetInfoXML(string a_dir, string a_name)
 		{
-			Packet		temp;
-
-			temp = GetInfo(a_dir, a_name);
-			return temp.MarkupOut(false);
+			return GetInfo(a_dir, a_name).MarkupOut(false);
 		}
 
 		static public Packet GetInfo(string a_dir, string a_name)
@@ -27,8 +24,6 @@ namespace Library
 			Type			type;
 			FieldInfo		vnum, comment, tempInfo;
 			Object			temp;
-			string			tempVnum, tempComment;
-			Packet			tempPacket;
 			AssemblyResolve	resolve;
 
 			info = new Packet();
@@ -57,14 +52,10 @@ namespace Library
                         try
                         {
                             temp = Activator.CreateInstance(type);
-                            tempVnum = (string)vnum.GetValue(temp);
-                            tempComment = (string)comment.GetValue(temp);
-                            tempPacket = (Packet)tempInfo.GetValue(temp);
 
-                            info["VNum"] = tempVnum;
-                            info["Comment"] = tempComment;
-
-                            info.Import(tempPacket);
+                            info["VNum"] = (string)vnum.GetValue(temp);
+                            info["Comment"] = (string)comment.GetValue(temp);
+                            info.Import((Packet)tempInfo.GetValue(temp));
                         }
                         catch (Exception e)
                         {
@@ -231,10 +222,7 @@ namespace Library
 			string Action
 			)
 		{
-			Form	the_owner;
-
-			the_owner = UIThunk.WindowToForm(owner);
-			Service(the_owner, proxy_setup, the_url, the_timeout, the_gate, the_key, the_product, DataPerson, DataIn, DataOut, Action);
+			Service(UIThunk.WindowToForm(owner), proxy_setup, the_url, the_timeout, the_gate, the_key, the_product, DataPerson, DataIn, DataOut, Action);
 		}
 
 		static public void Service(
