@@ -139,7 +139,7 @@ namespace Library
 			Assembly		ass;
 			Type			type;
 			FieldInfo		vnum, comment, path, progress;
-			MethodInfo		dape;
+			MethodInfo		docalc;
 			Object			temp;
 			Object[]		argv;
 			AssemblyResolve	resolve;
@@ -167,7 +167,7 @@ namespace Library
 						comment = type.GetField("Comment");
 						path = type.GetField("RPath");
 						progress = type.GetField("Progress");
-						dape = type.GetMethod("DoCalc");
+						docalc = type.GetMethod("DoCalc");
                         try
                         {
                             temp = Activator.CreateInstance(type);
@@ -181,7 +181,7 @@ namespace Library
                             {
                                 argv = new Object[5] { Profile, DataPerson, DataIn, DataOut, Action };
 
-                                dape.Invoke(temp, argv);
+                                docalc.Invoke(temp, argv);
                             }
                             catch (Exception e)
                             {
