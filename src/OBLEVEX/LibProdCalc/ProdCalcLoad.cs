@@ -240,7 +240,7 @@ namespace Library
 			)
 		{
 			string			service, command;
-			string			dv, md5;
+			string			data, md5;
 			XmlDocument		doc;
 			ManagerObj		prod;
 
@@ -249,7 +249,7 @@ namespace Library
 				service = "Product";
 				command = "Calculate " + Action;
 
-				dv = ""
+				data = ""
 					+ "<Data>\r\n"
 					+ "\t<Gate Data=\"" + the_gate + "\" />\r\n"
 					+ "\t<Service Data=\"" + service + "\" />\r\n"
@@ -261,9 +261,9 @@ namespace Library
 					+ "\t</Parameter>\r\n"
 					+ "</Data>\r\n"
 					;
-				dv = MyXMLText.Collapse(dv);
+				data = MyXMLText.Collapse(data);
 
-				md5 = Convert.ToBase64String(new MD5CryptoServiceProvider().ComputeHash(new UTF8Encoding().GetBytes(dv + the_key)));
+				md5 = Convert.ToBase64String(new MD5CryptoServiceProvider().ComputeHash(new UTF8Encoding().GetBytes(data + the_key)));
 
 				doc = new XmlDocument();
 
@@ -274,7 +274,7 @@ namespace Library
 				prod.Url = the_url;
 				prod.Timeout = the_timeout;
 
-				doc.LoadXml(prod.Service(dv, md5));
+				doc.LoadXml(prod.Service(data, md5));
 
 				if (doc["Data"]["Error"] != null)
 				{
